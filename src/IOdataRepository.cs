@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Linq;
 using Jalredex.TicketingSystem.EntityModel;
 using Jalredex.TicketingSystem.API.Models;
 
@@ -11,16 +12,24 @@ namespace Jalredex.TicketingSystem.API.Repository
     /// </summary>
     public interface IOdataRepository
     {
+        /// <summary>
+        /// Exposes the Entity Framework set itself, so callers can compose queries on it; changes
+        /// persist only after SaveChanges.
+        /// </summary>
         DbSet<CustomerContact> CustomerContacts();
         CustomerContact CustomerContacts(int key);  
          /// <summary>
          /// Matches on any single shared field, not on all of them.
          /// </summary>
-         DbSet<CustomerContact> CustomerContacts(CustomerContact CustomerContact);
+         IQueryable<CustomerContact> CustomerContacts(CustomerContact CustomerContact);
+        /// <summary>
+        /// Returns the number of affected rows, as Entity Framework's SaveChanges does.
+        /// </summary>
         int SaveChanges();
         CustomerContact Add(CustomerContact customerContact);
         CustomerContact Remove(CustomerContact customerContact);
         bool CustomerContactExists(int key);
+        void Dispose(bool disposing);
         List<uspGetTickets_Result> uspGetTickets();
 
         List<ContactModeDto> GetContactsMode();

@@ -10,8 +10,12 @@ namespace Jalredex.TicketingSystem.API.Repository
     /// </summary>
     public interface IPushtoIntutiveRepository
     {
+        /// <summary>
+        /// Returns the stored procedure's result row for the customer being added.
+        /// </summary>
         TTS_uspAddNewCustomer_Result Add(PushtoIntutive pushtoIntutive);
         int SaveChanges();
+        void Dispose(bool disposing);
         /// <summary>
         /// The default entry is first in the list and is the one marked selected.
         /// </summary>

@@ -41,9 +41,9 @@ namespace Jalredex.TicketingSystem.API.Repository
         /// Matches contacts sharing any one of the listed fields with the probe contact, so a
         /// single equal value such as the same City is enough for a row to be included.
         /// </summary>
-        public DbSet<CustomerContact> CustomerContacts(CustomerContact CustomerContact)
+        public IQueryable<CustomerContact> CustomerContacts(CustomerContact CustomerContact)
         {
-             return  (DbSet<CustomerContact>)(from i in _jalredexDb.CustomerContacts
+             return  (from i in _jalredexDb.CustomerContacts
                     where i.CompanyName == CustomerContact.CompanyName ||
                           i.Email == CustomerContact.Email ||
                           i.PhoneNumber == CustomerContact.PhoneNumber ||
@@ -197,10 +197,10 @@ namespace Jalredex.TicketingSystem.API.Repository
             contactinstance.ExternalContactID = Customerid;
             _jalredexDb.CustomerContacts.Attach(contactinstance);
             var entityEntry = _jalredexDb.Entry(contactinstance);
-            // The entity is already tracked, so both assignments are detected by change tracking;
-            // this flag only forces ExternalCustomerID into the UPDATE even if the value is
-            // unchanged.
+            // Marking a property modified snapshots the current values as the original ones, so
+            // change tracking no longer sees the assignments: both ids are marked for the UPDATE.
             entityEntry.Property(e => e.ExternalCustomerID).IsModified = true;
+            entityEntry.Property(e => e.ExternalContactID).IsModified = true;
             _jalredexDb.SaveChanges();
         }
 

@@ -108,7 +108,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         Name = x.Name,
                         Description = x.Description,
                         IsActive = (bool)x.IsActive,
-                        Selected = Convert.ToBoolean(x.IsSelected)
+                        Selected = x.IsSelected == true
                     }
                     ).Where(x => x.TicketTypeID == ticketId).ToList(); ;
                 return data;

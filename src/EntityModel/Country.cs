@@ -1,0 +1,9 @@
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    public class Country
+    {
+        public int CountryId { get; set; }
+        public string CounrtyName { get; set; }
+        public bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    public class CustomerContactTest
+    {
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string CompanyName { get; set; }
+        public string Email { get; set; }
+        public string Phone { get; set; }
+        public string PhoneExt { get; set; }
+        public string Phone2 { get; set; }
+        public string PhoneExt2 { get; set; }
+        public string CustomerID { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+        public Guid? UniqueContactID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    public class GetOpenTicketsByUser_Result
+    {
+        public string UserName { get; set; }
+        public int TicketCount { get; set; }
+    }
+}

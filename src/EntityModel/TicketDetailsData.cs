@@ -1,0 +1,12 @@
+namespace Jalredex.TicketingSystem.EntityModel
+{
+    public class TicketDetailsData
+    {
+        public int TicketDetailsId { get; set; }
+        public int TicketTopicID { get; set; }
+        public int FieldTypeID { get; set; }
+        public string Value { get; set; }
+        public string CreatedBy { get; set; }
+        public string UpdatedBy { get; set; }
+    }
+}
