@@ -1,4 +1,6 @@
+using System;
 using System.Configuration;
+using System.Threading;
 using Npgsql;
 using Xunit;
 
@@ -26,6 +28,21 @@ namespace Backend.Tests
         public static long Count(string sql, params object[] values)
         {
             return (long)Scalar("Ralteto_DatabaseEntities", sql, values);
+        }
+
+        /// <summary>
+        /// Waits up to ten seconds for work the repositories hand to background tasks.
+        /// </summary>
+        public static void Eventually(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        public static long Mails(string ticketNumber, string toAddress, string subject)
+        {
+            return Count("SELECT count(*) FROM \"dbo\".\"EmailHistory\" WHERE \"TicketNumber\" = @p0 AND \"ToAddress\" = @p1 AND \"Subject\" LIKE @p2", ticketNumber, toAddress, subject);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 using Jalredex.TicketingSystem.API.Repository;
 using Jalredex.TicketingSystem.EntityModel;
@@ -46,17 +48,17 @@ namespace Jalredex.TicketingSystem.Notification
 
         private static void Send(string ticketNumber, string emailTo, string subject, string body, string sentBy)
         {
-            using (var message = new MailMessage())
-            using (var client = new SmtpClient())
+            // Mono's SmtpClient does not read system.net/mailSettings itself, so they are applied here;
+            // a relative pickup folder lies under the application.
+            var settings = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+            using (var message = new MailMessage(settings.From, emailTo, subject, body) { IsBodyHtml = true })
+            using (var client = new SmtpClient(settings.Network.Host, settings.Network.Port) { DeliveryMethod = settings.DeliveryMethod })
             {
-                // A relative pickup folder from Web.config lies under the application.
-                if (client.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory && !Path.IsPathRooted(client.PickupDirectoryLocation))
-                    client.PickupDirectoryLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, client.PickupDirectoryLocation);
-                Directory.CreateDirectory(client.PickupDirectoryLocation);
-                message.To.Add(emailTo);
-                message.Subject = subject;
-                message.Body = body;
-                message.IsBodyHtml = true;
+                if (client.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
+                {
+                    client.PickupDirectoryLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, settings.SpecifiedPickupDirectory.PickupDirectoryLocation);
+                    Directory.CreateDirectory(client.PickupDirectoryLocation);
+                }
                 client.Send(message);
             }
 

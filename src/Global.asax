@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Jalredex.TicketingSystem.API.WebApiApplication" Language="C#" %>
