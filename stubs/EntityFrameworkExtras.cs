@@ -55,6 +55,7 @@ namespace EntityFrameworkExtras.EF6
             var procedure = type.GetCustomAttribute<StoredProcedureAttribute>().Name;
             var arguments = new List<string>();
             var values = new List<object>();
+            var command = database.Connection.CreateCommand();
             foreach (var property in type.GetProperties())
             {
                 var attribute = property.GetCustomAttribute<StoredProcedureParameterAttribute>();
@@ -62,7 +63,7 @@ namespace EntityFrameworkExtras.EF6
                     continue;
                 var name = attribute.ParameterName ?? property.Name;
                 var value = property.GetValue(storedProcedure);
-                DbParameter parameter = database.Connection.CreateCommand().CreateParameter();
+                DbParameter parameter = command.CreateParameter();
                 parameter.ParameterName = "p" + values.Count;
                 if (value is IList)
                 {
