@@ -29,6 +29,10 @@ namespace Backend.Tests
             first["Resolution"].Value = "Update the display driver";
             second["Escalate"].Value = "agent2";
             second["AddtoKnowledgeBase"].Value = "false";
+            // Ticket ids start over with each fresh database, and a ticket's existing Docs folder is never replaced.
+            var docs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads", "Docs");
+            if (Directory.Exists(docs))
+                Directory.Delete(docs, true);
             var tempFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads", "Temp", first["ReferenceId"].Value);
             Directory.CreateDirectory(tempFolder);
             File.WriteAllText(Path.Combine(tempFolder, "photo 1.txt"), "attached");
