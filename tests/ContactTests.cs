@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Jalredex.TicketingSystem.API.Controllers;
 using Jalredex.TicketingSystem.API.Repository;
 using Jalredex.TicketingSystem.EntityModel;
 using Xunit;
@@ -38,10 +39,10 @@ namespace Backend.Tests
         [Fact]
         public void AddsFindsMatchesSavesAndRemovesContacts()
         {
+            var controller = new OdataController();
+            var contact = controller.Add(NewContact("Acme", "555-0199"));
+            controller.Add(NewContact("Other", "555-0198"));
             var repository = new OdataRepository();
-            var contact = repository.Add(NewContact("Acme", "555-0199"));
-            repository.Add(NewContact("Other", "555-0198"));
-            Assert.Equal(2, repository.SaveChanges());
 
             Assert.True(repository.CustomerContactExists(contact.CustomerContactID));
             Assert.Equal("Acme", repository.CustomerContacts(contact.CustomerContactID).CompanyName);
@@ -59,9 +60,8 @@ namespace Backend.Tests
             Assert.Equal("C-9001", stored.ExternalCustomerID);
             Assert.Equal(erpContactId, stored.ExternalContactID);
 
-            repository.Remove(contact);
-            repository.SaveChanges();
-            Assert.False(repository.CustomerContactExists(contact.CustomerContactID));
+            controller.Remove(contact.CustomerContactID);
+            Assert.False(new OdataRepository().CustomerContactExists(contact.CustomerContactID));
         }
 
         [Fact]

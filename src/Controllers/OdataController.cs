@@ -10,7 +10,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
 {
     /// <summary>
     /// The repository keeps one context for the request: Add and Remove only mark the contact in it,
-    /// so they are stored only by a SaveChanges in the same request.
+    /// so each of them saves the change within its own request.
     /// </summary>
     public class OdataController : ApiController
     {
@@ -38,21 +38,19 @@ namespace Jalredex.TicketingSystem.API.Controllers
         }
 
         [HttpPost]
-        public int SaveChanges()
-        {
-            return _odataRepository.SaveChanges();
-        }
-
-        [HttpPost]
         public CustomerContact Add([FromBody] CustomerContact customerContact)
         {
-            return _odataRepository.Add(customerContact);
+            var added = _odataRepository.Add(customerContact);
+            _odataRepository.SaveChanges();
+            return added;
         }
 
         [HttpPost]
-        public CustomerContact Remove([FromBody] CustomerContact customerContact)
+        public CustomerContact Remove(int key)
         {
-            return _odataRepository.Remove(customerContact);
+            var removed = _odataRepository.Remove(_odataRepository.CustomerContacts(key));
+            _odataRepository.SaveChanges();
+            return removed;
         }
 
         [HttpGet]

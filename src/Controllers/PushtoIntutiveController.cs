@@ -16,12 +16,6 @@ namespace Jalredex.TicketingSystem.API.Controllers
             return _pushtoIntutiveRepository.Add(pushtoIntutive);
         }
 
-        [HttpPost]
-        public int SaveChanges()
-        {
-            return _pushtoIntutiveRepository.SaveChanges();
-        }
-
         [HttpGet]
         public List<CustomerTypeDto> GetCustomerType()
         {
