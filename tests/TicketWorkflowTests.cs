@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Jalredex.TicketingSystem.API.Models;
 using Jalredex.TicketingSystem.API.Repository;
 using Jalredex.TicketingSystem.EntityModel;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Backend.Tests
@@ -64,13 +68,15 @@ namespace Backend.Tests
             fields["Issue"].Value = "No sound " + Guid.NewGuid();
             ticket.UpdatedBy = "agent1";
 
-            Assert.True(_repository.UpdateTicket(ticket, "http://127.0.0.1/ticket/" + number));
+            var response = WebTests.Client.PostAsync("api/Ticket/UpdateTicket", new StringContent(JsonConvert.SerializeObject(ticket), Encoding.UTF8, "application/json")).Result;
+            Assert.Equal("true", response.Content.ReadAsStringAsync().Result);
 
             var activities = _repository.GetTicketActivities(number).Activities;
             Assert.Contains(activities, x => x.OldValue == "Open" && x.NewValue == "In Progress");
             Assert.Contains(activities, x => x.NewValue == "agent2");
             Assert.Equal("2", _repository.GetTicketDetails(number, "agent1").Topics[ticket.TopicKeyName]["TicketStatusID"].Value);
             Assert.Equal(1L, Db.Mails(number, "agent2@example.com", "%escalated%"));
+            Assert.Equal(1L, Db.Count("SELECT count(*) FROM \"dbo\".\"EmailHistory\" WHERE \"ToAddress\" = 'agent2@example.com' AND \"Body\" LIKE @p0", "%/ticket/" + number + "\">%"));
             Assert.True(KbHas(fields["Issue"].Value));
             Assert.Equal(number, new SurveyRepository().GetSurvey(number).TicketNumber);
             Db.Eventually(() => Db.Mails(number, "terry@example.com", "Survey%") == 1);
@@ -143,7 +149,8 @@ namespace Backend.Tests
             var repository = new NotificationRepository();
             repository.logEmailHistory(new EmailHistory { TicketNumber = "HIST-1", ToAddress = "a@example.com", Subject = "Logged", Body = "b", SentBy = "agent1", SentDate = DateTime.UtcNow });
             repository.logEmailHistory(new EmailHistory { TicketNumber = "HIST-1", ToAddress = "b@example.com", Subject = "Logged", Body = "b", SentBy = "agent1", SentDate = DateTime.UtcNow });
-            Assert.Equal(2, new NotificationRepository().GetAllHistory().Count(x => x.TicketNumber == "HIST-1"));
+            var listed = JsonConvert.DeserializeObject<List<EmailHistory>>(WebTests.Client.GetStringAsync("api/Notification/GetAllHistory").Result);
+            Assert.Equal(new[] { "a@example.com", "b@example.com" }, listed.Where(x => x.TicketNumber == "HIST-1" && x.Subject == "Logged").Select(x => x.ToAddress));
         }
     }
 }

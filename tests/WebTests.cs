@@ -15,7 +15,7 @@ namespace Backend.Tests
     /// </summary>
     public class WebTests
     {
-        private static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("API_URL") ?? "http://127.0.0.1:8080/") };
+        internal static readonly HttpClient Client = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("API_URL") ?? "http://127.0.0.1:8080/") };
 
         [Fact]
         public void FormatsTheActivityListWithTheHtmlTemplates()

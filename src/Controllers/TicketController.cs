@@ -79,7 +79,7 @@ namespace Jalredex.TicketingSystem.API.Controllers
         [HttpPost]
         public bool UpdateTicket([FromBody] TicketDetailsDto editTicket)
         {
-            return _ticketRepository.UpdateTicket(editTicket, ConfigurationManager.AppSettings["TicketLink"]);
+            return _ticketRepository.UpdateTicket(editTicket, ConfigurationManager.AppSettings["TicketLink"].Replace("${TicketNumber}", editTicket.TicketNumber));
         }
 
         [HttpGet]
