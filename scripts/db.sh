@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts a private PostgreSQL 15 cluster on 127.0.0.1 (port PGPORT, default 55432) and loads the
-# ticketing database (db/ticketing.sql) and the ERP database stand-in (stubs/erp.sql) afresh.
+# ticketing database (db/ticketing.sql) and the ERP database stand-in (stubs/erp.sql) afresh,
+# removing the web app's attachments (src/Uploads) of the tickets it drops.
 # Stop it with: scripts/db.sh stop
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -27,6 +28,7 @@ psql_do() { PGOPTIONS="-c client_min_messages=warning" psql -h 127.0.0.1 -p "$PG
 for db in Ralteto_Database Intutive; do
   psql_do -d postgres -c "DROP DATABASE IF EXISTS \"$db\" WITH (FORCE)" -c "CREATE DATABASE \"$db\""
 done
+rm -rf src/Uploads   # the attachments of the dropped tickets; new ticket ids start over at 1
 psql_do -d Ralteto_Database -f db/ticketing.sql
 psql_do -d Intutive -f stubs/erp.sql
 echo "PostgreSQL on 127.0.0.1:$PGPORT with databases Ralteto_Database and Intutive"
