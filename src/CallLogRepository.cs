@@ -121,12 +121,12 @@ namespace Jalredex.TicketingSystem.API.Repository
                         UserName = item.userName == null ? item.first_name + item.last_name : item.userName
                     };
 
-                    // Matching is against the list loaded before the loop, so two incoming entries
-                    // with the same new extension both get added.
+                    // An added extension joins the list, so a later entry with the same one renames it.
                     var exsitingUserExtension = extensions.FirstOrDefault(x => x.PhoneExtension == userExt.PhoneExtension);
                     if (exsitingUserExtension == null)
                     {
                         context.UserExtensions.Add(userExt);
+                        extensions.Add(userExt);
                     }
                     else
                     {
@@ -134,7 +134,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                         if (!exsitingUserExtension.UserName.Equals(userExt.UserName, StringComparison.InvariantCultureIgnoreCase))
                         {
                             exsitingUserExtension.UserName = userExt.UserName;
-                            context.Entry(exsitingUserExtension).State = EntityState.Modified;
+                            // One added earlier in this list is still inserted, under the new name.
+                            if (context.Entry(exsitingUserExtension).State != EntityState.Added)
+                                context.Entry(exsitingUserExtension).State = EntityState.Modified;
                         }
                     }
                 }

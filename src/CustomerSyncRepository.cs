@@ -234,10 +234,6 @@ namespace Jalredex.TicketingSystem.API.Repository
                             status = true;
                         }
                     }
-
-                    // Runs only on success; when the procedure throws, the sync log is never
-                    // updated.
-                    UpdateSyncLog(syncLogId, currentUser, status);
                 }
                 catch (Exception ex)
                 {
@@ -252,6 +248,8 @@ namespace Jalredex.TicketingSystem.API.Repository
                         OccurredOn = DateTime.UtcNow
                     });
                 }
+                // Also runs when the procedure throws, so the run ends as failed.
+                UpdateSyncLog(syncLogId, currentUser, status);
             }
 
             return status;

@@ -17,7 +17,7 @@ namespace Jalredex.TicketingSystem.API.Repository
     /// </summary>
     public class OdataRepository : IOdataRepository
     {
-        readonly Ralteto_DatabaseEntities _jalredexDb = new Ralteto_DatabaseEntities();
+        readonly Ralteto_DatabaseEntities _jalredexDb;
         public OdataRepository()
         {
             _jalredexDb = new Ralteto_DatabaseEntities();

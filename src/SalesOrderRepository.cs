@@ -35,9 +35,8 @@ namespace Jalredex.TicketingSystem.API.Repository
                         ShipTo = data.ShipTo,
                         Model=data.Model
                     };
-                    // ShipDate.Value throws InvalidOperationException when the order has no ship
-                    // date.
-                    salesOrder.IsWarranty = IsWarranty(salesOrder.Model, salesOrder.ShipDate.Value);
+                    // An order not shipped yet has no warranty.
+                    salesOrder.IsWarranty = salesOrder.ShipDate.HasValue && IsWarranty(salesOrder.Model, salesOrder.ShipDate.Value);
                 }
                 return salesOrder;
 

@@ -601,8 +601,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                                         }
                                     }
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    new ErrorLogRepository().LogError(new ErrorLog { ErrorDTM = DateTime.UtcNow, UserId = uploadedBy, ExceptionType = ex.ToString(), ExceptionMsg = ex.Message, StackTrace = ex.StackTrace, AppURL = "", OccurredOn = DateTime.UtcNow });
                                 }
 
                             });
@@ -639,8 +640,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                     }
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    new ErrorLogRepository().LogError(new ErrorLog { ErrorDTM = DateTime.UtcNow, UserId = uploadedBy, ExceptionType = ex.ToString(), ExceptionMsg = ex.Message, StackTrace = ex.StackTrace, AppURL = "", OccurredOn = DateTime.UtcNow });
                 }
 
             }
@@ -711,13 +713,13 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         private void PostArticleKB(ArticleViewModel model)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.BaseAddress = new Uri(ConfigurationManager.AppSettings["KB"]);
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Authorization = _authorization;
             var modelJSON = JsonConvert.SerializeObject(model);
             HttpContent content = new StringContent(modelJSON, Encoding.UTF8, "application/json");
-            HttpResponseMessage response = client.PostAsync("api/Article/PostKB", content).Result;
+            using HttpResponseMessage response = client.PostAsync("api/Article/PostKB", content).Result;
             if (response.IsSuccessStatusCode)
             {
                 response.EnsureSuccessStatusCode();
@@ -731,7 +733,7 @@ namespace Jalredex.TicketingSystem.API.Repository
             if (outDate.Date == DateTime.MinValue.Date)
             {
                 long unixDateTime = 0;
-                long.TryParse(value.Substring(0, 10), out unixDateTime);
+                long.TryParse(value.Substring(0, Math.Min(10, value.Length)), out unixDateTime);
                 outDate = DateHelper.UnixTimeStampToDateTime(unixDateTime);
             }
 
@@ -1265,7 +1267,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 ticketDetailsData.Add(ticketDetail);
                                 if (oldValue.ToLower().CompareTo(dropdownValue.ToLower()) != 0)
                                 {
-                                    var newValue = topicDetail.Value.Options.FirstOrDefault(x => x.Id == dropdownValue).Name;
+                                    var newValue = topicDetail.Value.Options.FirstOrDefault(x => x.Id == dropdownValue)?.Name ?? string.Empty;
                                     var oldValueText = string.Empty;
                                     if (!string.IsNullOrWhiteSpace(oldValue))
                                     {
@@ -1289,7 +1291,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 ticketDetailsData.Add(ticketDetail);
                                 if (oldValue.ToLower().CompareTo(dropdownValue.ToLower()) != 0)
                                 {
-                                    var newValue = topicDetail.Value.Options.FirstOrDefault(x => x.Id == dropdownValue).Name;
+                                    var newValue = topicDetail.Value.Options.FirstOrDefault(x => x.Id == dropdownValue)?.Name ?? string.Empty;
                                     var oldValueText = string.Empty;
                                     if (!string.IsNullOrWhiteSpace(oldValue))
                                     {
@@ -1447,7 +1449,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 bool newverify = editTicket.isVerifiedContact;
                 if (oldverify != newverify)
                 {
-                    auditData.Add(AuditHelper.AuditLog(editTicket, "contact verify", string.Format("{0} {1}",oldverify, newverify), string.Format("{0} {1}", oldverify, newverify), 2));
+                    auditData.Add(AuditHelper.AuditLog(editTicket, "contact verify", oldverify.ToString(), newverify.ToString(), 2));
                 }
 
                 int oldContactMode = oldticketInformation.ContactModeId;
@@ -1605,14 +1607,14 @@ namespace Jalredex.TicketingSystem.API.Repository
         public bool updateRelatedTicketContactHistory(TicketDetailsDto editTicket, TicketDetailsDto oldTicketInfo)
         {
             bool updated = false;
-            if (editTicket.RelatedTickets != null)
+            if (editTicket.RelatedTickets != null && editTicket.CustomerContact.CustomerContactID != oldTicketInfo.CustomerContact.CustomerContactID)
             {
                 if (editTicket.RelatedTickets.Count > 0)
                 {
                     foreach (var ticket in editTicket.RelatedTickets)
                     {
                         TicketDetailsDto oldInfo = GetTicketDetails(ticket, editTicket.UpdatedBy);
-                        InsertActivity(new ActivityDto()
+                        updated = InsertActivity(new ActivityDto()
                         {
                             ActivityReferenceID = oldInfo.TicketId,
                             ActivityBy = editTicket.UpdatedBy,
@@ -1677,14 +1679,14 @@ namespace Jalredex.TicketingSystem.API.Repository
             for (int i = 0; i < AttachmentList.Length; i++)
             {
                 var Aurl = hostUrl + "Uploads/Docs/" + AttachmentList[i];
-                Attachments = Attachments + AttachmentContent.Replace("${emailDetails.attachment}", Aurl);
-                Attachments = Attachments.Replace("${emailDetails.attachmentFileName}", System.IO.Path.GetFileName(AttachmentList[i]));
+                Attachments = Attachments + AttachmentContent.Replace("${emailDetails.attachment}", HttpUtility.HtmlAttributeEncode(Aurl));
+                Attachments = Attachments.Replace("${emailDetails.attachmentFileName}", HttpUtility.HtmlEncode(System.IO.Path.GetFileName(AttachmentList[i])));
             }
             AttachmentContent = Attachments;
-            MailContent = MailContent.Replace("${emailDetails.Subject}", x.Subject);
-            MailContent = MailContent.Replace("${emailDetails.TicketID}", x.TicketNumber);
-            MailContent = MailContent.Replace("${emailDetails.ToAddress}", x.ToAddress);
-            MailContent = MailContent.Replace("${emailDetails.FromAddress}", x.ActivityBy);
+            MailContent = MailContent.Replace("${emailDetails.Subject}", HttpUtility.HtmlEncode(x.Subject));
+            MailContent = MailContent.Replace("${emailDetails.TicketID}", HttpUtility.HtmlEncode(x.TicketNumber));
+            MailContent = MailContent.Replace("${emailDetails.ToAddress}", HttpUtility.HtmlEncode(x.ToAddress));
+            MailContent = MailContent.Replace("${emailDetails.FromAddress}", HttpUtility.HtmlEncode(x.ActivityBy));
             MailContent = MailContent.Replace("${emailDetails.CreatedOn}", x.ActivityDate.ToString());
             MailContent = MailContent.Replace("${emailDetails.Body}", x.Body);
             MailContent = MailContent.Replace("${emailDetails.Attachments}", AttachmentContent);
@@ -1696,14 +1698,14 @@ namespace Jalredex.TicketingSystem.API.Repository
             MailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/HistoryOldNew.html"));
             if (x.ActivityField.ToLower() == "Due Date".ToLower() || x.ActivityField.ToLower() == "Original Ship Date".ToLower())
             {
-                x.OldValue = string.IsNullOrEmpty(x.OldValue) ? "" : x.OldValue;
-                x.NewValue = string.IsNullOrEmpty(x.NewValue) ? "" : x.NewValue;
+                x.OldValue = string.IsNullOrEmpty(x.OldValue) ? "" : HttpUtility.HtmlEncode(x.OldValue);
+                x.NewValue = string.IsNullOrEmpty(x.NewValue) ? "" : HttpUtility.HtmlEncode(x.NewValue);
                 MailContent = x.OldValue + "," + x.NewValue + "," + MailContent;
             }
             else
             {
-                MailContent = MailContent.Replace("${history.OldValue}", x.OldValue);
-                MailContent = MailContent.Replace("${history.NewValue}", x.NewValue);
+                MailContent = MailContent.Replace("${history.OldValue}", HttpUtility.HtmlEncode(x.OldValue));
+                MailContent = MailContent.Replace("${history.NewValue}", HttpUtility.HtmlEncode(x.NewValue));
             }
             return MailContent;
         }
@@ -1805,7 +1807,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                             });
                         }
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(emailTo))
                     {
                         var task1 = Task.Factory.StartNew(() =>
                         {
@@ -1946,28 +1948,28 @@ namespace Jalredex.TicketingSystem.API.Repository
 
                 if (!string.IsNullOrEmpty(ticket.EscalateTo))
                 {
-                    if (ticket.EscalateTo != Comment.UpdatedBy)
+                    if (ticket.EscalateTo != deletedBy)
                     {
                         emailTo = GetUserEmailbyUsername(ticket.EscalateTo);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
                             var task1 = Task.Factory.StartNew(() =>
                             {
-                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.EscalateTo, Comment.UpdatedBy, ticket.Notes, Comment.Comments);
+                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.EscalateTo, deletedBy, ticket.Notes, Comment.Comments);
                             });
                         }
                     }
                 }
                 else
                 {
-                    if (ticket.CreatedBy != Comment.UpdatedBy)
+                    if (ticket.CreatedBy != deletedBy)
                     {
                         emailTo = GetUserEmailbyUsername(ticket.CreatedBy);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
                             var task1 = Task.Factory.StartNew(() =>
                             {
-                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.CreatedBy, Comment.UpdatedBy, ticket.Notes, Comment.Comments);
+                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.CreatedBy, deletedBy, ticket.Notes, Comment.Comments);
                             });
                         }
                     }
@@ -1979,7 +1981,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 {
                     foreach (string email in followingEmailTo)
                     {
-                        SendEmailonTicketCommentDelete(ticket.TicketNumber, email, email, Comment.UpdatedBy, ticket.Notes, Comment.Comments);
+                        SendEmailonTicketCommentDelete(ticket.TicketNumber, email, email, deletedBy, ticket.Notes, Comment.Comments);
                     }
                 }
 

@@ -42,10 +42,11 @@ namespace Backend.Tests
             Assert.Equal("alice", stored.Single(x => x.PhoneExtension == 701).UserName);
             Assert.Equal("BobSmith", stored.Single(x => x.PhoneExtension == 702).UserName);
 
-            _repository.SaveUserExtensions(new List<ReadUser> { new ReadUser { user = "701", userName = "ALICE" }, new ReadUser { user = "702", userName = "carol" } });
+            _repository.SaveUserExtensions(new List<ReadUser> { new ReadUser { user = "701", userName = "ALICE" }, new ReadUser { user = "702", userName = "carol" }, new ReadUser { user = "703", userName = "dan" }, new ReadUser { user = "703", userName = "erin" } });
             stored = _repository.MapUserExtention();
             Assert.Equal("alice", stored.Single(x => x.PhoneExtension == 701).UserName);
             Assert.Equal("carol", stored.Single(x => x.PhoneExtension == 702).UserName);
+            Assert.Equal("erin", stored.Single(x => x.PhoneExtension == 703).UserName);
         }
     }
 }

@@ -44,6 +44,10 @@ namespace Backend.Tests
             Assert.True(recent.IsWarranty);
             Assert.False(repository.GetSaleOrderInfo("SO-1002").IsWarranty);
             Assert.Null(repository.GetSaleOrderInfo("SO-NONE").CorporateName);
+            Db.Scalar("Intutive_Entities", "INSERT INTO \"dbo\".\"SalesOrder\" (\"SOM_SalesOrderID\", \"SOM_CustomerID\", \"SOM_ContactID\", \"SOM_Model\") VALUES ('SO-UNSHIPPED', 'C00001', 1, 'JX-100') ON CONFLICT DO NOTHING");
+            var unshipped = repository.GetSaleOrderInfo("SO-UNSHIPPED");
+            Assert.Null(unshipped.ShipDate);
+            Assert.False(unshipped.IsWarranty);
 
             var bySerial = repository.GetOrderInfobySerialNo("SN-1001-A");
             Assert.Equal("SO-1001", bySerial.OrderNumber);

@@ -23,7 +23,9 @@ namespace Backend.Tests
         [Fact]
         public void ReadsTicketDetailsWithRelatedTicketsAndFollowing()
         {
-            var results = TicketForm.Add(6, "agent1", TicketForm.Topic(6, 0), TicketForm.Topic(6, 1));
+            var related = TicketForm.Topic(6, 1);
+            related["DueDate"].Value = string.Empty;
+            var results = TicketForm.Add(6, "agent1", TicketForm.Topic(6, 0), related);
             Assert.Equal(2, results.Count);
             var number = results[0].TicketNumber;
             Follow(number, "agent2");

@@ -83,7 +83,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void AnUnchangedTicketWritesNoActivity()
+        public void AnUpdateWritesActivityOnlyForWhatChanged()
         {
             var number = TicketForm.Add(6, "agent1", TicketForm.Topic(6))[0].TicketNumber;
             var before = _repository.GetTicketActivities(number).Activities.Count;
@@ -92,6 +92,10 @@ namespace Backend.Tests
 
             Assert.True(_repository.UpdateTicket(ticket, "http://127.0.0.1/ticket/" + number));
             Assert.Equal(before, _repository.GetTicketActivities(number).Activities.Count);
+
+            ticket.Topics[ticket.TopicKeyName]["Model"].Value = string.Empty;
+            Assert.True(_repository.UpdateTicket(ticket, "http://127.0.0.1/ticket/" + number));
+            Assert.Contains(_repository.GetTicketActivities(number).Activities, x => x.ActivityField == "Model" && x.NewValue == string.Empty);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Net;
 using System.Net.Configuration;
 using System.Net.Mail;
 using Jalredex.TicketingSystem.API.Repository;
@@ -21,13 +22,13 @@ namespace Jalredex.TicketingSystem.Notification
         {
             if (string.IsNullOrWhiteSpace(ticket.SurveyLink) || string.IsNullOrWhiteSpace(ticket.Email))
                 return;
-            var body = $"Dear {ticket.ContactFirstName} {ticket.ContactLastName},<br/>please tell us how we did on ticket {ticket.TicketNumber} ({ticket.TicketTopic}): <a href=\"{ticket.SurveyLink}\">{ticket.SurveyLink}</a>";
+            var body = $"Dear {WebUtility.HtmlEncode(ticket.ContactFirstName)} {WebUtility.HtmlEncode(ticket.ContactLastName)},<br/>please tell us how we did on ticket {ticket.TicketNumber} ({ticket.TicketTopic}): <a href=\"{ticket.SurveyLink}\">{ticket.SurveyLink}</a>";
             Send(ticket.TicketNumber, ticket.Email, $"Survey for ticket {ticket.TicketNumber}", body, ticket.CreatedBy);
         }
 
         public void SendNotificationForEscalte(uspGetTicketInfo_Result ticket, string escalateTo, string emailTo, string notes, string userName, string ticketUrl)
         {
-            var body = $"Ticket {ticket.TicketNumber} ({ticket.TicketTopic}) was escalated to {escalateTo} by {userName}.<br/>Notes: {notes}<br/><a href=\"{ticketUrl}\">{ticketUrl}</a>";
+            var body = $"Ticket {ticket.TicketNumber} ({ticket.TicketTopic}) was escalated to {WebUtility.HtmlEncode(escalateTo)} by {WebUtility.HtmlEncode(userName)}.<br/>Notes: {WebUtility.HtmlEncode(notes)}<br/><a href=\"{ticketUrl}\">{ticketUrl}</a>";
             Send(ticket.TicketNumber, emailTo, $"Ticket {ticket.TicketNumber} escalated to {escalateTo}", body, userName);
         }
 
@@ -35,14 +36,14 @@ namespace Jalredex.TicketingSystem.Notification
         {
             var edited = !string.IsNullOrEmpty(oldComment);
             var subject = edited ? $"Comment edited on ticket {ticket.TicketNumber}" : $"New comment on ticket {ticket.TicketNumber}";
-            var body = $"Dear {owner},<br/>{commentedBy} {(edited ? "edited a comment" : "commented")} on ticket {ticket.TicketNumber}.<br/>Notes: {notes}<br/>Comment: {comment}"
-                + (edited ? $"<br/>Previous comment: {oldComment}" : string.Empty);
+            var body = $"Dear {WebUtility.HtmlEncode(owner)},<br/>{WebUtility.HtmlEncode(commentedBy)} {(edited ? "edited a comment" : "commented")} on ticket {ticket.TicketNumber}.<br/>Notes: {WebUtility.HtmlEncode(notes)}<br/>Comment: {WebUtility.HtmlEncode(comment)}"
+                + (edited ? $"<br/>Previous comment: {WebUtility.HtmlEncode(oldComment)}" : string.Empty);
             Send(ticket.TicketNumber, emailTo, subject, body, commentedBy);
         }
 
         public void SendEmailonCommentDelete(uspGetTicketInfo_Result ticket, string emailTo, string owner, string deletedBy, string notes, string comment)
         {
-            var body = $"Dear {owner},<br/>{deletedBy} deleted a comment on ticket {ticket.TicketNumber}.<br/>Notes: {notes}<br/>Deleted comment: {comment}";
+            var body = $"Dear {WebUtility.HtmlEncode(owner)},<br/>{WebUtility.HtmlEncode(deletedBy)} deleted a comment on ticket {ticket.TicketNumber}.<br/>Notes: {WebUtility.HtmlEncode(notes)}<br/>Deleted comment: {WebUtility.HtmlEncode(comment)}";
             Send(ticket.TicketNumber, emailTo, $"Comment deleted on ticket {ticket.TicketNumber}", body, deletedBy);
         }
 
