@@ -40,16 +40,16 @@ namespace Jalredex.TicketingSystem.API.Repository
             var retMessage = "Error Occurred";
             using (var context = new Ralteto_DatabaseEntities())
             {
-                var exsitingCallLog = context.CallLogs.FirstOrDefault(x => x.CallId == callLog.CallId);
-                if (exsitingCallLog != null)
+                var existingCallLog = context.CallLogs.FirstOrDefault(x => x.CallId == callLog.CallId);
+                if (existingCallLog != null)
                 {
-                    exsitingCallLog.UpdatedDate = DateTime.UtcNow;
-                    exsitingCallLog.CallStatusId = callLog.CallStatusId;
-                    exsitingCallLog.UserName = callLog.UserName;
+                    existingCallLog.UpdatedDate = DateTime.UtcNow;
+                    existingCallLog.CallStatusId = callLog.CallStatusId;
+                    existingCallLog.UserName = callLog.UserName;
 
                     // The entity is already tracked from the query, so marking it Modified makes
                     // every column part of the update, not just the three changed here.
-                    context.Entry(exsitingCallLog).State = EntityState.Modified;
+                    context.Entry(existingCallLog).State = EntityState.Modified;
                     context.SaveChanges();
                     retMessage = "Call Log updated Successfully";
                 }
@@ -111,19 +111,19 @@ namespace Jalredex.TicketingSystem.API.Repository
                 var extensions = context.UserExtensions.ToList();
                 foreach (var item in readExtensions)
                 {
-                    var phExtenstionValue = 0;
+                    var phoneExtension = 0;
                     // A non-numeric extension parses to 0, so all such users collapse onto
                     // extension 0.
-                    int.TryParse(item.user, out phExtenstionValue);
+                    int.TryParse(item.user, out phoneExtension);
                     var userExt = new UserExtension
                     {
-                        PhoneExtension = phExtenstionValue,
+                        PhoneExtension = phoneExtension,
                         UserName = item.userName == null ? item.first_name + item.last_name : item.userName
                     };
 
                     // An added extension joins the list, so a later entry with the same one renames it.
-                    var exsitingUserExtension = extensions.FirstOrDefault(x => x.PhoneExtension == userExt.PhoneExtension);
-                    if (exsitingUserExtension == null)
+                    var existingUserExtension = extensions.FirstOrDefault(x => x.PhoneExtension == userExt.PhoneExtension);
+                    if (existingUserExtension == null)
                     {
                         context.UserExtensions.Add(userExt);
                         extensions.Add(userExt);
@@ -131,12 +131,12 @@ namespace Jalredex.TicketingSystem.API.Repository
                     else
                     {
                         // A stored null user name throws here.
-                        if (!exsitingUserExtension.UserName.Equals(userExt.UserName, StringComparison.InvariantCultureIgnoreCase))
+                        if (!existingUserExtension.UserName.Equals(userExt.UserName, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            exsitingUserExtension.UserName = userExt.UserName;
+                            existingUserExtension.UserName = userExt.UserName;
                             // One added earlier in this list is still inserted, under the new name.
-                            if (context.Entry(exsitingUserExtension).State != EntityState.Added)
-                                context.Entry(exsitingUserExtension).State = EntityState.Modified;
+                            if (context.Entry(existingUserExtension).State != EntityState.Added)
+                                context.Entry(existingUserExtension).State = EntityState.Modified;
                         }
                     }
                 }

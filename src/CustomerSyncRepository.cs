@@ -218,7 +218,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     PhoneExt2 = (!string.IsNullOrWhiteSpace(x.PhoneExt2) && x.PhoneExt2.Length > 10) ? x.PhoneExt2.Substring(0, 10) : x.PhoneExt2
                 }).ToList();
 
-                var spInsertMultipleActivity = new uspInsertORUpdateCustomerContactDetails()
+                var spInsertOrUpdateContacts = new uspInsertORUpdateCustomerContactDetails()
                 {
                     CustomerContactToSync = ttsContacts
                 };
@@ -230,7 +230,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         using (DbContext db =
                             new DbContext(context.Database.Connection.ConnectionString))
                         {
-                            db.Database.ExecuteStoredProcedure(spInsertMultipleActivity);
+                            db.Database.ExecuteStoredProcedure(spInsertOrUpdateContacts);
                             status = true;
                         }
                     }
@@ -267,13 +267,13 @@ namespace Jalredex.TicketingSystem.API.Repository
 
             // Whole days elapsed, truncated: 2.9 days gives 2. Local time is used here, while the
             // log rows store UTC.
-            var diffbTwoDates = (int)(DateTime.Now - lastRunDate).TotalDays;
+            var daysSinceLastRun = (int)(DateTime.Now - lastRunDate).TotalDays;
             var contacts = new List<CustomerContactDto>();
             try
             {
                 using (var context = new Intutive_Entities())
                 {
-                    var intuitiveContact = context.TTS_uspGetIntuitiveCustomerContactDetailsByDay(diffbTwoDates);
+                    var intuitiveContact = context.TTS_uspGetIntuitiveCustomerContactDetailsByDay(daysSinceLastRun);
 
                     contacts = intuitiveContact.Select(x => new CustomerContactDto
                     {

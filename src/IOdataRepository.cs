@@ -39,6 +39,6 @@ namespace Jalredex.TicketingSystem.API.Repository
         /// </summary>
         bool Update(CustomerContact existingcontactinstance, CustomerContact newcontactinstance);
 
-        void UpdateCustomerContactIntuitiveID(int ContactID, string Intcontactid,Guid Customerid);
+        void UpdateCustomerContactIntuitiveID(int contactId, string externalCustomerId, Guid externalContactId);
     }
 }

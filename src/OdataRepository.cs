@@ -188,13 +188,13 @@ namespace Jalredex.TicketingSystem.API.Repository
         /// Stores the external customer and contact identifiers for the contact with the given ID
         /// and saves immediately.
         /// </summary>
-        public void UpdateCustomerContactIntuitiveID(int ContactID, string Intcontactid,Guid Customerid)
+        public void UpdateCustomerContactIntuitiveID(int contactId, string externalCustomerId, Guid externalContactId)
         {
             // FirstOrDefault returns null for an unknown ID, and the next line then throws
             // NullReferenceException.
-            var contactinstance = _jalredexDb.CustomerContacts.Where(x => x.CustomerContactID== ContactID).FirstOrDefault();
-            contactinstance.ExternalCustomerID = Intcontactid;
-            contactinstance.ExternalContactID = Customerid;
+            var contactinstance = _jalredexDb.CustomerContacts.Where(x => x.CustomerContactID== contactId).FirstOrDefault();
+            contactinstance.ExternalCustomerID = externalCustomerId;
+            contactinstance.ExternalContactID = externalContactId;
             _jalredexDb.CustomerContacts.Attach(contactinstance);
             var entityEntry = _jalredexDb.Entry(contactinstance);
             // Marking a property modified snapshots the current values as the original ones, so

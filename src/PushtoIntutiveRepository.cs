@@ -20,14 +20,14 @@ namespace Jalredex.TicketingSystem.API.Repository
     /// </summary>
     public class PushtoIntutiveRepository : IPushtoIntutiveRepository
     {
-        readonly Intutive_Entities _jalredexDb = new Intutive_Entities();
+        readonly Intutive_Entities _intutiveDb = new Intutive_Entities();
         public TTS_uspAddNewCustomer_Result Add(PushtoIntutive pushtoIntutive)
         {
 
             // The stored procedure performs the insert itself; every nested object
             // (CustomerInformation, CorporateAddress, ShippingContactInformation) must be non-null
             // or this throws before the call.
-            var isSuccess = _jalredexDb.TTS_uspAddNewCustomer(
+            var newCustomer = _intutiveDb.TTS_uspAddNewCustomer(
                   pushtoIntutive.CustomerInformation.CorporateName,
                   pushtoIntutive.CorporateAddress.Address,
                   pushtoIntutive.CorporateAddress.City,
@@ -45,18 +45,18 @@ namespace Jalredex.TicketingSystem.API.Repository
                   pushtoIntutive.ShippingContactInformation.LastName,
                   pushtoIntutive.ShippingContactInformation.Email,
                   pushtoIntutive.ShippingContactInformation.Phone);
-            _jalredexDb.SaveChanges();
+            _intutiveDb.SaveChanges();
             // Returns the first result row, or null when the procedure returns none.
-            return isSuccess.FirstOrDefault();
+            return newCustomer.FirstOrDefault();
         }
         public int SaveChanges()
         {
-            return _jalredexDb.SaveChanges();
+            return _intutiveDb.SaveChanges();
         }
 
         public void Dispose(bool disposing)
         {
-            _jalredexDb.Dispose();
+            _intutiveDb.Dispose();
         }
 
 
@@ -67,13 +67,13 @@ namespace Jalredex.TicketingSystem.API.Repository
         public List<CustomerTypeDto> GetCustomerType()
         {
             // Name is the value with spaces removed, e.g. "Retail Store" gives "RetailStore".
-            List<CustomerTypeDto> list = _jalredexDb.MMTS.Where(i => i.MMTS_Type == "MMT_CN_CustomerType" && i.MMTS_ActiveFlag == true && i.MMTS_Value == "ID-1A").OrderBy(i=>i.MMTS_TypeOrder).ThenBy(i=>i.MMTS_Value).Select(i => new CustomerTypeDto
+            List<CustomerTypeDto> list = _intutiveDb.MMTS.Where(i => i.MMTS_Type == "MMT_CN_CustomerType" && i.MMTS_ActiveFlag == true && i.MMTS_Value == "ID-1A").OrderBy(i=>i.MMTS_TypeOrder).ThenBy(i=>i.MMTS_Value).Select(i => new CustomerTypeDto
             {
                 Name = i.MMTS_Value.Replace(" ",""),
                 Value = i.MMTS_Value,
                 Seleted = true
             }).ToList();
-            list.AddRange(_jalredexDb.MMTS.Where(i => i.MMTS_Type == "MMT_CN_CustomerType" && i.MMTS_ActiveFlag == true && i.MMTS_Value != "ID-1A").OrderBy(i => i.MMTS_TypeOrder).ThenBy(i => i.MMTS_Value).Select(i => new CustomerTypeDto
+            list.AddRange(_intutiveDb.MMTS.Where(i => i.MMTS_Type == "MMT_CN_CustomerType" && i.MMTS_ActiveFlag == true && i.MMTS_Value != "ID-1A").OrderBy(i => i.MMTS_TypeOrder).ThenBy(i => i.MMTS_Value).Select(i => new CustomerTypeDto
             {
                 Name = i.MMTS_Value.Replace(" ", ""),
                 Value = i.MMTS_Value,
@@ -87,13 +87,13 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
             // "Net 30" comes first and is marked selected; other active terms follow unselected in
             // no specified order. Name drops spaces, so "Net 30" becomes "Net30".
-            List<PaymentDescriptionDto> list = _jalredexDb.PaymentTerms.Where(i => i.PMT_Active == true && i.PMT_Description == "Net 30").Select(i => new PaymentDescriptionDto
+            List<PaymentDescriptionDto> list = _intutiveDb.PaymentTerms.Where(i => i.PMT_Active == true && i.PMT_Description == "Net 30").Select(i => new PaymentDescriptionDto
             {
                 Name = i.PMT_Description.Replace(" ", ""),
                 Descrption = i.PMT_Description,
                 Selected = true
             }).ToList();
-            list.AddRange(_jalredexDb.PaymentTerms.Where(i => i.PMT_Active == true && i.PMT_Description != "Net 30").Select(i => new PaymentDescriptionDto
+            list.AddRange(_intutiveDb.PaymentTerms.Where(i => i.PMT_Active == true && i.PMT_Description != "Net 30").Select(i => new PaymentDescriptionDto
             {
                 Name=i.PMT_Description.Replace(" ",""),
                 Descrption=i.PMT_Description,

@@ -129,12 +129,12 @@ namespace Jalredex.TicketingSystem.API.Repository
                 var data = new Dictionary<string, Dictionary<string, TicketFieldTypeDto>>();
                 var tickTopics = _jalredexDb.TicketTopics.Where(x => x.TicketTypeID == ticketTypeId && x.IsActive == true).ToList();
 
-                var ticketFeildTypes = _jalredexDb.TicketFieldTypes.Where(x => x.IsActive == true);
+                var ticketFieldTypes = _jalredexDb.TicketFieldTypes.Where(x => x.IsActive == true);
 
                 foreach (var topic in tickTopics)
                 {
                     Dictionary<string, TicketFieldTypeDto> topics = new Dictionary<string, TicketFieldTypeDto>();
-                    var allTicketFields = ticketFeildTypes.Where(x => x.TicketTopicID == topic.TicketTopicID).ToList();
+                    var allTicketFields = ticketFieldTypes.Where(x => x.TicketTopicID == topic.TicketTopicID).ToList();
                     var fields = allTicketFields.DistinctBy(x => x.KeyName).ToList();
 
                     foreach (var topicField in fields)
@@ -252,7 +252,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         topics.Add(topicInfo.KeyName, topicInfo);
                     }
 
-                    var referenceIdFeild = new TicketFieldTypeDto()
+                    var referenceIdField = new TicketFieldTypeDto()
                     {
                         KeyName = "ReferenceId",
                         ControlName = "ReferenceId",
@@ -260,7 +260,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         Value = Guid.NewGuid().ToString()
                     };
 
-                    topics.Add("ReferenceId", referenceIdFeild);
+                    topics.Add("ReferenceId", referenceIdField);
 
                     if (!data.ContainsKey(topic.Name))
                         data.Add(topic.Name, topics);
@@ -497,11 +497,11 @@ namespace Jalredex.TicketingSystem.API.Repository
                         results = _jalredexDataContext.Database.ExecuteStoredProcedure<TicketResult>(tickets).ToList();
                         foreach (TicketResult ticket in results)
                         {
-                            var ticketData1 = ticketData.Where(t => t.TicketTopicID == ticket.TicketTopicId).FirstOrDefault();
-                            if (ticketData1 != null)
+                            var topicTicketData = ticketData.Where(t => t.TicketTopicID == ticket.TicketTopicId).FirstOrDefault();
+                            if (topicTicketData != null)
                             {
-                                ticket.EscalateTo = ticketData1.EscalateTo;
-                                ticket.Notes = ticketData1.Notes;
+                                ticket.EscalateTo = topicTicketData.EscalateTo;
+                                ticket.Notes = topicTicketData.Notes;
                             }
                         }
                     }
@@ -534,7 +534,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                             {
                                 var task = Task.Factory.StartNew(() =>
                                 {
-                                    SendSEmailOnEscalation(result.TicketNumber, result.EscalateTo, emailTo, result.Notes, newTickets.UserName, hostUrl.Replace("${TicketNumber}", result.TicketNumber));
+                                    SendEmailOnEscalation(result.TicketNumber, result.EscalateTo, emailTo, result.Notes, newTickets.UserName, hostUrl.Replace("${TicketNumber}", result.TicketNumber));
                                 });
                             }
                         }
@@ -621,10 +621,10 @@ namespace Jalredex.TicketingSystem.API.Repository
                 try
                 {
                     var destinationDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Docs\\" + ticketResult.TicketID.ToString());
-                    DirectoryInfo Dir = new DirectoryInfo(destinationDir);
+                    DirectoryInfo dir = new DirectoryInfo(destinationDir);
                     if (Directory.Exists(destinationDir))
                     {
-                       foreach (var item in Dir.GetFiles())
+                       foreach (var item in dir.GetFiles())
                         {
                             TicketAttachment file = new TicketAttachment();
                             file.Filename = item.Name.Replace(" ", "_");
@@ -743,12 +743,12 @@ namespace Jalredex.TicketingSystem.API.Repository
         public void SendEmailOnAddTicket(List<string> ticketNumbers)
         {
 
-            List<uspGetTicketInfo_Result> lsttkt = new List<uspGetTicketInfo_Result>();
+            List<uspGetTicketInfo_Result> tickets = new List<uspGetTicketInfo_Result>();
             INotification emailNotification = null;
 
-            lsttkt = GetTicketInfo(ticketNumbers.FirstOrDefault());
+            tickets = GetTicketInfo(ticketNumbers.FirstOrDefault());
 
-            foreach (uspGetTicketInfo_Result item in lsttkt)
+            foreach (uspGetTicketInfo_Result item in tickets)
             {
                 emailNotification = new EmailNotification();
                 emailNotification.SendNotification(item);
@@ -766,7 +766,7 @@ namespace Jalredex.TicketingSystem.API.Repository
             
         }
 
-        public void SendSEmailOnEscalation(string ticketNumber, string escalateTo, string emailto, string notes, string userName, string hostUrl)
+        public void SendEmailOnEscalation(string ticketNumber, string escalateTo, string emailto, string notes, string userName, string hostUrl)
         {
             uspGetTicketInfo_Result item = GetTicketInfo(ticketNumber).Where(x => x.TicketNumber == ticketNumber).FirstOrDefault(); 
             INotification emailNotification = null;
@@ -793,12 +793,12 @@ namespace Jalredex.TicketingSystem.API.Repository
         public void SendEmailOnAddTicket(string ticketNumber)
         {
 
-            List<uspGetTicketInfo_Result> lsttkt = new List<uspGetTicketInfo_Result>();
+            List<uspGetTicketInfo_Result> tickets = new List<uspGetTicketInfo_Result>();
             INotification emailNotification = null;
 
-            lsttkt = GetTicketInfo(ticketNumber);
+            tickets = GetTicketInfo(ticketNumber);
 
-            foreach (uspGetTicketInfo_Result item in lsttkt)
+            foreach (uspGetTicketInfo_Result item in tickets)
             {
                 emailNotification = new EmailNotification();
                 emailNotification.SendNotification(item);
@@ -807,13 +807,13 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         private static List<uspGetTicketInfo_Result> GetTicketInfo(string ticketNumber)
         {
-            List<uspGetTicketInfo_Result> lsttkt;
+            List<uspGetTicketInfo_Result> tickets;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
-                lsttkt = _jalredexDb.uspGetTicketInfo(ticketNumber).ToList();
+                tickets = _jalredexDb.uspGetTicketInfo(ticketNumber).ToList();
             }
 
-            return lsttkt;
+            return tickets;
         }
 
 
@@ -883,10 +883,10 @@ namespace Jalredex.TicketingSystem.API.Repository
 
                 var data = new Dictionary<string, Dictionary<string, TicketFieldTypeDto>>();
 
-                var ticketFeildTypes = _jalredexDb.TicketFieldTypes.Where(x => x.IsActive == true);
+                var ticketFieldTypes = _jalredexDb.TicketFieldTypes.Where(x => x.IsActive == true);
 
                 var topics = new Dictionary<string, TicketFieldTypeDto>();
-                var allTicketFields = ticketFeildTypes.Where(x => x.TicketTopicID == details.TicketTopicID).ToList();
+                var allTicketFields = ticketFieldTypes.Where(x => x.TicketTopicID == details.TicketTopicID).ToList();
 
                 var fields = allTicketFields.DistinctBy(x => x.KeyName).ToList();
 
@@ -1324,12 +1324,12 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 };
                                 ticketDetailsData.Add(ticketDetail);
                             }
-                            var oldValueText1 = oldValue;
-                            if (!string.IsNullOrWhiteSpace(oldValueText1))
+                            var oldOptionName = oldValue;
+                            if (!string.IsNullOrWhiteSpace(oldOptionName))
                             {
                                 var option = topicDetail.Value.Options.FirstOrDefault(x => x.Id == oldValue);
                                 if (option != null)
-                                    oldValueText1 = option.Name;
+                                    oldOptionName = option.Name;
                             }
                             if (oldValue.ToLower().CompareTo(dropdownValue.ToLower()) != 0)
                             {
@@ -1337,13 +1337,13 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 var curValues = fieldValue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                                 if (curValues.Count() != oldValues.Count())
                                 {
-                                    auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, oldValueText1, fieldValue, 2));
+                                    auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, oldOptionName, fieldValue, 2));
                                 }
                                 else
                                 {
                                     if (!curValues.SequenceEqual(oldValues, StringComparer.Ordinal))
                                     {
-                                        auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, oldValueText1, fieldValue, 2));
+                                        auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, oldOptionName, fieldValue, 2));
                                     }
 
                                 }
@@ -1369,15 +1369,15 @@ namespace Jalredex.TicketingSystem.API.Repository
                                     CreatedBy = editTicket.UpdatedBy,
                                     UpdatedBy = editTicket.UpdatedBy
                                 };
-                                var oldListValue = ddlValue.Value != null ? ddlValue.Value.Trim() : string.Empty;
+                                var newListValue = ddlValue.Value != null ? ddlValue.Value.Trim() : string.Empty;
                                 if (orgListValues.Count > 0)
                                 {
                                     var orgValue = orgListValues.FirstOrDefault(x => x.Id == ddlValue.Id).Value;
-                                    if (orgValue.ToLower().CompareTo(oldListValue.ToLower()) != 0)
+                                    if (orgValue.ToLower().CompareTo(newListValue.ToLower()) != 0)
                                     {
                                         var fieldName = topicDetail.Value.Options.FirstOrDefault(x => x.Id == ddlValue.Id).Name;
                                         fieldName = $"{fieldName} {itemName}";
-                                        auditData.Add(AuditHelper.AuditLogWithListItem(editTicket, topicDetail, orgValue, oldListValue, 2, fieldName));
+                                        auditData.Add(AuditHelper.AuditLogWithListItem(editTicket, topicDetail, orgValue, newListValue, 2, fieldName));
                                     }
                                 }
                                 ticketDetailsData.Add(ticketDetail);
@@ -1397,24 +1397,24 @@ namespace Jalredex.TicketingSystem.API.Repository
                             };
                             ticketDetailsData.Add(ticketDetail);
                             string orgValue = string.Empty;
-                            string oldListValue = string.Empty;
+                            string newListValue = string.Empty;
                             if (orgOptions.Equals(topicDetail.Value.ListValues))
                             { }
                             else
                             {
                                 var topicOption = topicDetail.Value.Options;
-                                var topicopt = topicOption.FirstOrDefault(x => x.Selected == true);
-                                var orgValueUpdated = orgOptions.FirstOrDefault(x => x.Selected == true);
-                                if (topicopt != null && orgValueUpdated != null)
+                                var newOption = topicOption.FirstOrDefault(x => x.Selected == true);
+                                var oldOption = orgOptions.FirstOrDefault(x => x.Selected == true);
+                                if (newOption != null && oldOption != null)
                                 {
-                                    if (topicopt.Id != orgValueUpdated.Id)
+                                    if (newOption.Id != oldOption.Id)
                                     {
-                                        oldListValue = topicopt.Name;
-                                        orgValue = orgValueUpdated.Name;
+                                        newListValue = newOption.Name;
+                                        orgValue = oldOption.Name;
                                     }
                                 }
-                                if (!string.IsNullOrWhiteSpace(orgValue) && !string.IsNullOrWhiteSpace(oldListValue))
-                                    auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, orgValue, oldListValue, 2));
+                                if (!string.IsNullOrWhiteSpace(orgValue) && !string.IsNullOrWhiteSpace(newListValue))
+                                    auditData.Add(AuditHelper.AuditLog(editTicket, topicDetail, orgValue, newListValue, 2));
                             }
                         }
                         else
@@ -1466,7 +1466,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 var newFollowing = editTicket.Following;
                 if (oldFollowing != newFollowing)
                 {
-                    Updatefolowing(editTicket.TicketNumber, newFollowing, editTicket.UpdatedBy, escalate);
+                    UpdateFollowing(editTicket.TicketNumber, newFollowing, editTicket.UpdatedBy, escalate);
                     auditData.Add(AuditHelper.AuditLog(editTicket, "Following", oldFollowing == true ? "Follow" : "Unfollow", newFollowing == true ? "Follow" : "Unfollow", 2));
                 }
 
@@ -1512,10 +1512,10 @@ namespace Jalredex.TicketingSystem.API.Repository
                         {
                             if (escalate != oldEscalateTo || string.IsNullOrWhiteSpace(oldEscalateTo))
                             {
-                                Updatefolowing(editTicket.TicketNumber, true, oldEscalateTo, escalate);
+                                UpdateFollowing(editTicket.TicketNumber, true, oldEscalateTo, escalate);
                                 string emailTo = string.Empty;
                                 emailTo = GetUserEmailbyUsername(escalate);
-                                SendSEmailOnEscalation(editTicket.TicketNumber, escalate, emailTo, notes, editTicket.UpdatedBy, hostUrl);
+                                SendEmailOnEscalation(editTicket.TicketNumber, escalate, emailTo, notes, editTicket.UpdatedBy, hostUrl);
 
                                 List<string> followingEmailTo = new List<string>();
                                 followingEmailTo = GetTicketFollowingUsers(editTicket.TicketNumber);
@@ -1523,7 +1523,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 {
                                     foreach (string email in followingEmailTo)
                                     {
-                                        SendSEmailOnEscalation(editTicket.TicketNumber, escalate, email, notes, editTicket.UpdatedBy, hostUrl);
+                                        SendEmailOnEscalation(editTicket.TicketNumber, escalate, email, notes, editTicket.UpdatedBy, hostUrl);
                                     }
                                 }
                             }
@@ -1536,7 +1536,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
                         if (!(oldFollowing == newFollowing))
                         {
-                            Updatefolowing(editTicket.TicketNumber, newFollowing, editTicket.UpdatedBy, escalate);
+                            UpdateFollowing(editTicket.TicketNumber, newFollowing, editTicket.UpdatedBy, escalate);
                         }
                     }
                     catch (Exception ex)
@@ -1573,7 +1573,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 {
                     if (surveyRes.isOpen)
                     {
-                        var task1 = Task.Factory.StartNew(() =>
+                        var task = Task.Factory.StartNew(() =>
                         {
                             SendSurveyEmail(editTicket.TicketNumber);
                         });
@@ -1670,44 +1670,44 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
             // Read the Template
 
-            String MailContent = "";
-            string AttachmentContent = "";
-            MailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailBody.html"));
-            string Attachments = "";
-            AttachmentContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailAttachment.html"));
-            string[] AttachmentList = x.Attachments.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < AttachmentList.Length; i++)
+            String mailContent = "";
+            string attachmentContent = "";
+            mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailBody.html"));
+            string attachments = "";
+            attachmentContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailAttachment.html"));
+            string[] attachmentList = x.Attachments.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < attachmentList.Length; i++)
             {
-                var Aurl = hostUrl + "Uploads/Docs/" + AttachmentList[i];
-                Attachments = Attachments + AttachmentContent.Replace("${emailDetails.attachment}", HttpUtility.HtmlAttributeEncode(Aurl));
-                Attachments = Attachments.Replace("${emailDetails.attachmentFileName}", HttpUtility.HtmlEncode(System.IO.Path.GetFileName(AttachmentList[i])));
+                var attachmentUrl = hostUrl + "Uploads/Docs/" + attachmentList[i];
+                attachments = attachments + attachmentContent.Replace("${emailDetails.attachment}", HttpUtility.HtmlAttributeEncode(attachmentUrl));
+                attachments = attachments.Replace("${emailDetails.attachmentFileName}", HttpUtility.HtmlEncode(System.IO.Path.GetFileName(attachmentList[i])));
             }
-            AttachmentContent = Attachments;
-            MailContent = MailContent.Replace("${emailDetails.Subject}", HttpUtility.HtmlEncode(x.Subject));
-            MailContent = MailContent.Replace("${emailDetails.TicketID}", HttpUtility.HtmlEncode(x.TicketNumber));
-            MailContent = MailContent.Replace("${emailDetails.ToAddress}", HttpUtility.HtmlEncode(x.ToAddress));
-            MailContent = MailContent.Replace("${emailDetails.FromAddress}", HttpUtility.HtmlEncode(x.ActivityBy));
-            MailContent = MailContent.Replace("${emailDetails.CreatedOn}", x.ActivityDate.ToString());
-            MailContent = MailContent.Replace("${emailDetails.Body}", x.Body);
-            MailContent = MailContent.Replace("${emailDetails.Attachments}", AttachmentContent);
-            return MailContent;
+            attachmentContent = attachments;
+            mailContent = mailContent.Replace("${emailDetails.Subject}", HttpUtility.HtmlEncode(x.Subject));
+            mailContent = mailContent.Replace("${emailDetails.TicketID}", HttpUtility.HtmlEncode(x.TicketNumber));
+            mailContent = mailContent.Replace("${emailDetails.ToAddress}", HttpUtility.HtmlEncode(x.ToAddress));
+            mailContent = mailContent.Replace("${emailDetails.FromAddress}", HttpUtility.HtmlEncode(x.ActivityBy));
+            mailContent = mailContent.Replace("${emailDetails.CreatedOn}", x.ActivityDate.ToString());
+            mailContent = mailContent.Replace("${emailDetails.Body}", x.Body);
+            mailContent = mailContent.Replace("${emailDetails.Attachments}", attachmentContent);
+            return mailContent;
         }
         public string HistoryEditFormat(uspGetActivities_Result x)
         {
-            String MailContent = "";
-            MailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/HistoryOldNew.html"));
+            String mailContent = "";
+            mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/HistoryOldNew.html"));
             if (x.ActivityField.ToLower() == "Due Date".ToLower() || x.ActivityField.ToLower() == "Original Ship Date".ToLower())
             {
                 x.OldValue = string.IsNullOrEmpty(x.OldValue) ? "" : HttpUtility.HtmlEncode(x.OldValue);
                 x.NewValue = string.IsNullOrEmpty(x.NewValue) ? "" : HttpUtility.HtmlEncode(x.NewValue);
-                MailContent = x.OldValue + "," + x.NewValue + "," + MailContent;
+                mailContent = x.OldValue + "," + x.NewValue + "," + mailContent;
             }
             else
             {
-                MailContent = MailContent.Replace("${history.OldValue}", HttpUtility.HtmlEncode(x.OldValue));
-                MailContent = MailContent.Replace("${history.NewValue}", HttpUtility.HtmlEncode(x.NewValue));
+                mailContent = mailContent.Replace("${history.OldValue}", HttpUtility.HtmlEncode(x.OldValue));
+                mailContent = mailContent.Replace("${history.NewValue}", HttpUtility.HtmlEncode(x.NewValue));
             }
-            return MailContent;
+            return mailContent;
         }
         public ActivityFollowingDto GetTicketActivities(string ticketNumber)
         {
@@ -1784,7 +1784,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.EscalateTo);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
                                 SendEmailonTicketComment(ticket.TicketNumber, emailTo, ticket.EscalateTo, commentTemp.CreatedBy, ticket.Notes, commentTemp.Comments);
 
@@ -1800,7 +1800,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.CreatedBy);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
                                 SendEmailonTicketComment(ticket.TicketNumber, emailTo, ticket.CreatedBy, commentTemp.CreatedBy, ticket.Notes, commentTemp.Comments);
 
@@ -1809,7 +1809,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     }
                     else if (!string.IsNullOrEmpty(emailTo))
                     {
-                        var task1 = Task.Factory.StartNew(() =>
+                        var task = Task.Factory.StartNew(() =>
                         {
                             SendEmailonTicketComment(ticket.TicketNumber, emailTo, ticket.CreatedBy, commentTemp.CreatedBy, ticket.Notes, commentTemp.Comments);
 
@@ -1846,26 +1846,26 @@ namespace Jalredex.TicketingSystem.API.Repository
             }
         }
 
-        public List<string> GetTicketFollowingUsers(string TicketNumber)
+        public List<string> GetTicketFollowingUsers(string ticketNumber)
         {
             string emailTo = string.Empty;
-            List<string> emaillist = new List<string>();
-            var CCList = new List<string>();
-            CCList = GetTicketFollowings(TicketNumber);
-            if (CCList.Count > 0)
+            List<string> emailList = new List<string>();
+            var followings = new List<string>();
+            followings = GetTicketFollowings(ticketNumber);
+            if (followings.Count > 0)
             {
-                for (int i = 0; i < CCList.Count; i++)
+                for (int i = 0; i < followings.Count; i++)
                 {
-                    if (CCList[i] != "")
+                    if (followings[i] != "")
                     {
-                        emailTo = GetUserEmailbyUsername(CCList[i]);
-                        emaillist.Add(emailTo);
+                        emailTo = GetUserEmailbyUsername(followings[i]);
+                        emailList.Add(emailTo);
                     }
                     emailTo = string.Empty;
                 }
             }
 
-            return emaillist;
+            return emailList;
         }
         public bool UpdateComments(CommentDto comment)
         {
@@ -1889,7 +1889,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.EscalateTo);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
                                 SendEmailonTicketComment(ticket.TicketNumber, emailTo, ticket.EscalateTo, comment.UpdatedBy, ticket.Notes, comment.Comments, oldComment.Comments);
 
@@ -1905,7 +1905,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.CreatedBy);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
                                 SendEmailonTicketComment(ticket.TicketNumber, emailTo, ticket.CreatedBy, comment.UpdatedBy, ticket.Notes, comment.Comments, oldComment.Comments);
 
@@ -1928,9 +1928,9 @@ namespace Jalredex.TicketingSystem.API.Repository
         public bool InsertActivity(ActivityDto activity)
         {
             bool inserted = false;
-            using (Ralteto_DatabaseEntities _entity = new Ralteto_DatabaseEntities())
+            using (Ralteto_DatabaseEntities _jalredexDb = new Ralteto_DatabaseEntities())
             {
-                _entity.ispInsertActivityLog(activity.ActivityReferenceID, activity.ActivityTypeID, activity.OldValue, activity.NewValue, activity.ActivityBy, activity.ActivityField);
+                _jalredexDb.ispInsertActivityLog(activity.ActivityReferenceID, activity.ActivityTypeID, activity.OldValue, activity.NewValue, activity.ActivityBy, activity.ActivityField);
                 inserted = true;
             }
             return inserted;
@@ -1941,10 +1941,10 @@ namespace Jalredex.TicketingSystem.API.Repository
             string emailTo = string.Empty;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
-                var Comment = _jalredexDb.TicketComments.Where(x => x.TicketCommentsID == commentId).FirstOrDefault();
+                var comment = _jalredexDb.TicketComments.Where(x => x.TicketCommentsID == commentId).FirstOrDefault();
                 _jalredexDb.uspDeleteTicketComment(commentId, deletedBy);
                 _jalredexDb.SaveChanges();
-                var ticket = _jalredexDb.Tickets.Where(t => t.TicketID == Comment.TicketID).FirstOrDefault();
+                var ticket = _jalredexDb.Tickets.Where(t => t.TicketID == comment.TicketID).FirstOrDefault();
 
                 if (!string.IsNullOrEmpty(ticket.EscalateTo))
                 {
@@ -1953,9 +1953,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.EscalateTo);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
-                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.EscalateTo, deletedBy, ticket.Notes, Comment.Comments);
+                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.EscalateTo, deletedBy, ticket.Notes, comment.Comments);
                             });
                         }
                     }
@@ -1967,9 +1967,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                         emailTo = GetUserEmailbyUsername(ticket.CreatedBy);
                         if (!string.IsNullOrEmpty(emailTo))
                         {
-                            var task1 = Task.Factory.StartNew(() =>
+                            var task = Task.Factory.StartNew(() =>
                             {
-                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.CreatedBy, deletedBy, ticket.Notes, Comment.Comments);
+                                SendEmailonTicketCommentDelete(ticket.TicketNumber, emailTo, ticket.CreatedBy, deletedBy, ticket.Notes, comment.Comments);
                             });
                         }
                     }
@@ -1981,7 +1981,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 {
                     foreach (string email in followingEmailTo)
                     {
-                        SendEmailonTicketCommentDelete(ticket.TicketNumber, email, email, deletedBy, ticket.Notes, Comment.Comments);
+                        SendEmailonTicketCommentDelete(ticket.TicketNumber, email, email, deletedBy, ticket.Notes, comment.Comments);
                     }
                 }
 
@@ -2006,8 +2006,8 @@ namespace Jalredex.TicketingSystem.API.Repository
             bool result = false;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
-                var flag = _jalredexDb.Followings.FirstOrDefault(x => x.FollowedBy == followedBy && x.TicketNumber == ticketNumber);
-                if (flag != null)
+                var following = _jalredexDb.Followings.FirstOrDefault(x => x.FollowedBy == followedBy && x.TicketNumber == ticketNumber);
+                if (following != null)
                 {
                     result = true;
                 }
@@ -2015,7 +2015,7 @@ namespace Jalredex.TicketingSystem.API.Repository
             return result;
         }
 
-        public void Updatefolowing(string ticketNumber, bool followingstate, string username, string owner)
+        public void UpdateFollowing(string ticketNumber, bool followingstate, string username, string owner)
         {
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
@@ -2055,7 +2055,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         public bool DeleteTicket(string ticketNum)
         {
-            bool flag = false;
+            bool deleted = false;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 var ticketToDelete = _jalredexDb.Tickets.FirstOrDefault(t => t.TicketNumber == ticketNum);
@@ -2064,9 +2064,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                 var entry = _jalredexDb.Entry(ticketToDelete);
                 entry.Property(e => e.IsActive).IsModified = true;
                 _jalredexDb.SaveChanges();
-                flag = true;
+                deleted = true;
             }
-            return flag;
+            return deleted;
         }
 
         public List<GetTicketTypeTrends_Result> GetTicketTypeTrends(string user, string statusIds, int days, DateTime localDateTime)
@@ -2102,8 +2102,8 @@ namespace Jalredex.TicketingSystem.API.Repository
         public string GetUserEmailbyUsername(string userName)
         {
             string emailTo = string.Empty;
-            User _user = new User();
-            var userInfo = _user.GetAllUsers().Where(c => c.UserName.ToLower() == userName.ToLower()).FirstOrDefault();
+            User user = new User();
+            var userInfo = user.GetAllUsers().Where(c => c.UserName.ToLower() == userName.ToLower()).FirstOrDefault();
             emailTo = ConfigurationManager.AppSettings["alternateEmail"].ToString();
             if (userInfo != null && userInfo.Email != null && userInfo.Email != "")
             {
