@@ -74,7 +74,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         /// <returns>user extentions</returns>
         public List<UserExtension> MapUserExtention()
         {
-            var users = new List<UserExtension>();
+            List<UserExtension> users;
 
             using (var context = new Ralteto_DatabaseEntities())
             {

@@ -62,7 +62,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
             // The row is loaded in one context and saved in another; marking it Modified attaches
             // it, and a missing syncId throws at the first assignment.
-            var syncLog = new CustomerContactSyncLog();
+            CustomerContactSyncLog syncLog;
             using (var context = new Ralteto_DatabaseEntities())
             {
                 syncLog = context.CustomerContactSyncLogs.FirstOrDefault(x => x.SyncId == syncId);
@@ -198,9 +198,7 @@ namespace Jalredex.TicketingSystem.API.Repository
             // A null or empty list returns false and never updates the sync log.
             if (contacts != null && contacts.Count > 0)
             {
-                var ttsContacts = new List<CustomerContactTest>();
-
-                ttsContacts = contacts.Select(x => new CustomerContactTest
+                var ttsContacts = contacts.Select(x => new CustomerContactTest
                 {
                     FirstName = x.ContactFirstName,
                     LastName = x.ContactLastName,

@@ -95,14 +95,12 @@ namespace Jalredex.TicketingSystem.API.Repository
             var surveyId = surveyAnswers.Select(x => x.SurveyId).FirstOrDefault();
             if (surveyId > 0)
             {
-                List<SurveyAnswer> objSurvey = new List<SurveyAnswer>();
-
-                objSurvey = surveyAnswers.Where(x => x.SurveyId == surveyId).Select(x => new SurveyAnswer
+                var objSurvey = surveyAnswers.Where(x => x.SurveyId == surveyId).Select(x => new SurveyAnswer
                 {
                     SurveyId = x.SurveyId,
                     QuestionId = x.QuestionId,
                     Answer = x.Answer
-                }).ToList<SurveyAnswer>();
+                }).ToList();
                 using (var context = new Ralteto_DatabaseEntities())
                 {
 

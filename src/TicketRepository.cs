@@ -110,7 +110,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         IsActive = (bool)x.IsActive,
                         Selected = x.IsSelected == true
                     }
-                    ).Where(x => x.TicketTypeID == ticketId).ToList(); ;
+                    ).Where(x => x.TicketTypeID == ticketId).ToList();
                 return data;
 
             }
@@ -528,8 +528,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     {
                         if (!string.IsNullOrEmpty(result.EscalateTo))
                         {
-                            string emailTo = string.Empty;
-                            emailTo = GetUserEmailbyUsername(result.EscalateTo);
+                            var emailTo = GetUserEmailbyUsername(result.EscalateTo);
                             if (!string.IsNullOrEmpty(emailTo))
                             {
                                 var task = Task.Factory.StartNew(() =>
@@ -582,9 +581,9 @@ namespace Jalredex.TicketingSystem.API.Repository
                         if (!string.IsNullOrEmpty(tempFolder))
                         {
                             var tempRoot = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Temp\\"));
-                            var sourceDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Temp\\" + tempFolder.ToString());
+                            var sourceDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Temp\\" + tempFolder);
                             var destinationDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Docs\\" + result.TicketID.ToString());
-                            Directory.CreateDirectory(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Docs"));
+                            Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Uploads\\Docs"));
                             var task = Task.Factory.StartNew(() =>
                             {
                                 try
@@ -743,14 +742,11 @@ namespace Jalredex.TicketingSystem.API.Repository
         public void SendEmailOnAddTicket(List<string> ticketNumbers)
         {
 
-            List<uspGetTicketInfo_Result> tickets = new List<uspGetTicketInfo_Result>();
-            INotification emailNotification = null;
-
-            tickets = GetTicketInfo(ticketNumbers.FirstOrDefault());
+            var tickets = GetTicketInfo(ticketNumbers.FirstOrDefault());
 
             foreach (uspGetTicketInfo_Result item in tickets)
             {
-                emailNotification = new EmailNotification();
+                INotification emailNotification = new EmailNotification();
                 emailNotification.SendNotification(item);
             }
         }
@@ -759,9 +755,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
            uspGetTicketInfo_Result item =  GetTicketInfo(ticketNumber).Where(x => x.TicketNumber == ticketNumber).FirstOrDefault(); 
           
-            INotification emailNotification = null;
-            
-                emailNotification = new EmailNotification();
+            INotification emailNotification = new EmailNotification();
                 emailNotification.SendNotification(item);
             
         }
@@ -769,38 +763,32 @@ namespace Jalredex.TicketingSystem.API.Repository
         public void SendEmailOnEscalation(string ticketNumber, string escalateTo, string emailto, string notes, string userName, string hostUrl)
         {
             uspGetTicketInfo_Result item = GetTicketInfo(ticketNumber).Where(x => x.TicketNumber == ticketNumber).FirstOrDefault(); 
-            INotification emailNotification = null;
-            emailNotification = new EmailNotification();
+            INotification emailNotification = new EmailNotification();
             emailNotification.SendNotificationForEscalte(item, escalateTo, emailto, notes, userName, hostUrl);
         }
 
         public void SendEmailonTicketComment(string ticketNumber,string emailto, string owner, string escalateTo, string notes, string comment, string oldComment="")
         {
             uspGetTicketInfo_Result item = GetTicketInfo(ticketNumber).Where(x => x.TicketNumber == ticketNumber).FirstOrDefault(); 
-            INotification emailNotification = null;
-            emailNotification = new EmailNotification();
+            INotification emailNotification = new EmailNotification();
             emailNotification.SendEmailonComment(item, emailto, owner, escalateTo, notes, comment, oldComment);
         }
 
         public void SendEmailonTicketCommentDelete(string ticketNumber, string emailto, string owner, string escalateTo, string notes, string comment)
         {
             uspGetTicketInfo_Result item = GetTicketInfo(ticketNumber).Where(x => x.TicketNumber == ticketNumber).FirstOrDefault();
-            INotification emailNotification = null;
-            emailNotification = new EmailNotification();
+            INotification emailNotification = new EmailNotification();
             emailNotification.SendEmailonCommentDelete(item, emailto, owner, escalateTo, notes, comment);
         }
 
         public void SendEmailOnAddTicket(string ticketNumber)
         {
 
-            List<uspGetTicketInfo_Result> tickets = new List<uspGetTicketInfo_Result>();
-            INotification emailNotification = null;
-
-            tickets = GetTicketInfo(ticketNumber);
+            var tickets = GetTicketInfo(ticketNumber);
 
             foreach (uspGetTicketInfo_Result item in tickets)
             {
-                emailNotification = new EmailNotification();
+                INotification emailNotification = new EmailNotification();
                 emailNotification.SendNotification(item);
             }
         }
@@ -819,8 +807,8 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         public TicketDetailsDto GetTicketDetails(string ticketNumber, string currentUser)
         {
-            var ticketInfo = new List<uspGetTicketDetailsTest_Result>();
-            var ticketTopicInfo = new List<TicketFieldTypeResult>();
+            List<uspGetTicketDetailsTest_Result> ticketInfo;
+            List<TicketFieldTypeResult> ticketTopicInfo;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 var result = _jalredexDb.MultipleResults( "[TTS].[uspGetTicketDetailsTest]", ticketNumber)
@@ -830,7 +818,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 ticketInfo = result.FirstOrDefault() as List<uspGetTicketDetailsTest_Result>;
                 ticketTopicInfo = result.LastOrDefault() as List<TicketFieldTypeResult>;
             }
-            var tickDetails = ticketInfo.FirstOrDefault() as uspGetTicketDetailsTest_Result;
+            var tickDetails = ticketInfo.FirstOrDefault();
 
             if (tickDetails != null)
             {
@@ -923,7 +911,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 if (ticketValue.Count == 1)
                                 {
                                     topicInfo.TicketDetailsId = ticketValue.FirstOrDefault().TicketDetailsId;
-                                    topicInfo.Value = ticketValue.FirstOrDefault().FieldValue == null ? string.Empty : ticketValue.FirstOrDefault().FieldValue.ToString();
+                                    topicInfo.Value = ticketValue.FirstOrDefault().FieldValue == null ? string.Empty : ticketValue.FirstOrDefault().FieldValue;
                                     topicInfo.TicketFieldTypeID = ticketValue.FirstOrDefault().TicketFieldTypeID;
                                 }
                             }
@@ -942,7 +930,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                                 if (ticketValue.Count == 1)
                                 {
                                     topicInfo.TicketDetailsId = ticketValue.FirstOrDefault().TicketDetailsId;
-                                    topicInfo.Value = ticketValue.FirstOrDefault().FieldValue == null ? string.Empty : ticketValue.FirstOrDefault().FieldValue.ToString();
+                                    topicInfo.Value = ticketValue.FirstOrDefault().FieldValue == null ? string.Empty : ticketValue.FirstOrDefault().FieldValue;
                                     topicInfo.TicketFieldTypeID = ticketValue.FirstOrDefault().TicketFieldTypeID;
                                 }
                             }
@@ -1112,7 +1100,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         private List<string> GetRelatedTickets(int ticketHeaderId, string ticketNum)
         {
-            List<string> tickets = new List<string>();
+            List<string> tickets;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 tickets = _jalredexDb.Tickets.Where(x => x.TicketHeaderID == ticketHeaderId && x.IsActive == true).Select(x => x.TicketNumber).ToList();
@@ -1513,12 +1501,10 @@ namespace Jalredex.TicketingSystem.API.Repository
                             if (escalate != oldEscalateTo || string.IsNullOrWhiteSpace(oldEscalateTo))
                             {
                                 UpdateFollowing(editTicket.TicketNumber, true, oldEscalateTo, escalate);
-                                string emailTo = string.Empty;
-                                emailTo = GetUserEmailbyUsername(escalate);
+                                var emailTo = GetUserEmailbyUsername(escalate);
                                 SendEmailOnEscalation(editTicket.TicketNumber, escalate, emailTo, notes, editTicket.UpdatedBy, hostUrl);
 
-                                List<string> followingEmailTo = new List<string>();
-                                followingEmailTo = GetTicketFollowingUsers(editTicket.TicketNumber);
+                                var followingEmailTo = GetTicketFollowingUsers(editTicket.TicketNumber);
                                 if (followingEmailTo.Count > 0)
                                 {
                                     foreach (string email in followingEmailTo)
@@ -1670,17 +1656,15 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
             // Read the Template
 
-            String mailContent = "";
-            string attachmentContent = "";
-            mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailBody.html"));
+            var mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailBody.html"));
             string attachments = "";
-            attachmentContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailAttachment.html"));
+            var attachmentContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/EmailAttachment.html"));
             string[] attachmentList = x.Attachments.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < attachmentList.Length; i++)
             {
                 var attachmentUrl = hostUrl + "Uploads/Docs/" + attachmentList[i];
                 attachments = attachments + attachmentContent.Replace("${emailDetails.attachment}", HttpUtility.HtmlAttributeEncode(attachmentUrl));
-                attachments = attachments.Replace("${emailDetails.attachmentFileName}", HttpUtility.HtmlEncode(System.IO.Path.GetFileName(attachmentList[i])));
+                attachments = attachments.Replace("${emailDetails.attachmentFileName}", HttpUtility.HtmlEncode(Path.GetFileName(attachmentList[i])));
             }
             attachmentContent = attachments;
             mailContent = mailContent.Replace("${emailDetails.Subject}", HttpUtility.HtmlEncode(x.Subject));
@@ -1694,8 +1678,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         }
         public string HistoryEditFormat(uspGetActivities_Result x)
         {
-            String mailContent = "";
-            mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/HistoryOldNew.html"));
+            var mailContent = File.ReadAllText(HttpContext.Current.Server.MapPath("~/Html/HistoryOldNew.html"));
             if (x.ActivityField.ToLower() == "Due Date".ToLower() || x.ActivityField.ToLower() == "Original Ship Date".ToLower())
             {
                 x.OldValue = string.IsNullOrEmpty(x.OldValue) ? "" : HttpUtility.HtmlEncode(x.OldValue);
@@ -1711,8 +1694,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         }
         public ActivityFollowingDto GetTicketActivities(string ticketNumber)
         {
-            ActivityFollowingDto ret = new ActivityFollowingDto();
-            List<ActivityDto> ticketHistory = new List<ActivityDto>();
+            List<ActivityDto> ticketHistory;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 var data = _jalredexDb.uspGetActivities(ticketNumber);
@@ -1725,7 +1707,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     ActivityField = x.ActivityField
                 }).ToList();
             }
-            ret = new ActivityFollowingDto()
+            var ret = new ActivityFollowingDto()
             {
                 Activities = ticketHistory,
                 Followings = GetTicketFollowings(ticketNumber)
@@ -1735,7 +1717,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         public List<ActivityHistory> GetTicketActivityList(string ticketNumber, string hostUrl)
         {
-            List<ActivityHistory> ticketHistory = new List<ActivityHistory>();
+            List<ActivityHistory> ticketHistory;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 var data = _jalredexDb.uspGetActivities(ticketNumber);
@@ -1818,8 +1800,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
                 }
 
-                List<string> followingEmailTo = new List<string>();
-                followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
+                var followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
                 if (followingEmailTo.Count > 0)
                 {
                     foreach (string email in followingEmailTo)
@@ -1850,8 +1831,7 @@ namespace Jalredex.TicketingSystem.API.Repository
         {
             string emailTo = string.Empty;
             List<string> emailList = new List<string>();
-            var followings = new List<string>();
-            followings = GetTicketFollowings(ticketNumber);
+            var followings = GetTicketFollowings(ticketNumber);
             if (followings.Count > 0)
             {
                 for (int i = 0; i < followings.Count; i++)
@@ -1913,8 +1893,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                         }
                     }
                 }
-                List<string> followingEmailTo = new List<string>();
-                followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
+                var followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
                 if (followingEmailTo.Count > 0)
                 {
                     foreach (string email in followingEmailTo)
@@ -1975,8 +1954,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     }
 
                 }
-                List<string> followingEmailTo = new List<string>();
-                followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
+                var followingEmailTo = GetTicketFollowingUsers(ticket.TicketNumber);
                 if (followingEmailTo.Count > 0)
                 {
                     foreach (string email in followingEmailTo)
@@ -1993,7 +1971,7 @@ namespace Jalredex.TicketingSystem.API.Repository
 
         public List<string> GetTicketFollowings(string ticketNumber)
         {
-            List<string> following = new List<string>();
+            List<string> following;
             using (var _jalredexDb = new Ralteto_DatabaseEntities())
             {
                 following = _jalredexDb.Followings.Where(x => x.TicketNumber == ticketNumber).Select(x => x.FollowedBy).ToList();
@@ -2024,7 +2002,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     Following followOFF = _jalredexDb.Followings.Where(x => x.FollowedBy == username && x.TicketNumber == ticketNumber).FirstOrDefault();
                     if (followOFF != null)
                     {
-                        _jalredexDb.Entry(followOFF).State = System.Data.Entity.EntityState.Deleted;
+                        _jalredexDb.Entry(followOFF).State = EntityState.Deleted;
                         _jalredexDb.SaveChanges();
                     }
 
@@ -2034,7 +2012,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                     Following followOFFOwner = _jalredexDb.Followings.Where(x => x.FollowedBy == owner && x.TicketNumber == ticketNumber).FirstOrDefault();
                     if (followOFFOwner != null)
                     {
-                        _jalredexDb.Entry(followOFFOwner).State = System.Data.Entity.EntityState.Deleted;
+                        _jalredexDb.Entry(followOFFOwner).State = EntityState.Deleted;
                         _jalredexDb.SaveChanges();
                     }
                     _jalredexDb.SaveChanges();
