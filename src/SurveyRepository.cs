@@ -95,7 +95,7 @@ namespace Jalredex.TicketingSystem.API.Repository
             var surveyId = surveyAnswers.Select(x => x.SurveyId).FirstOrDefault();
             if (surveyId > 0)
             {
-                var objSurvey = surveyAnswers.Where(x => x.SurveyId == surveyId).Select(x => new SurveyAnswer
+                var answers = surveyAnswers.Where(x => x.SurveyId == surveyId).Select(x => new SurveyAnswer
                 {
                     SurveyId = x.SurveyId,
                     QuestionId = x.QuestionId,
@@ -104,7 +104,7 @@ namespace Jalredex.TicketingSystem.API.Repository
                 using (var context = new Ralteto_DatabaseEntities())
                 {
 
-                    context.SurveyAnswers.AddRange(objSurvey);
+                    context.SurveyAnswers.AddRange(answers);
                     var survey = context.Surveys.FirstOrDefault(x => x.SurveyId == surveyId);
                     if (survey != null)
                     {
