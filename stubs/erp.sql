@@ -158,11 +158,7 @@ CREATE FUNCTION "dbo"."TTS_uspGetIntuitiveCustomerContactDetailsByDay"(days inte
 RETURNS TABLE ("FirstName" text, "LastName" text, "CompanyName" text, "Email" text, "Phone" text, "CustomerID" text, "City" text,
                "State" text, "PostalCode" text, "Country" text, "CreatedDate" timestamp, "UpdatedDate" timestamp, "UniqueContactID" uuid)
 LANGUAGE sql STABLE AS $$
-    SELECT v."FirstName", v."LastName", v."CompanyName", v."Email", v."Phone", v."CustomerID", v."City",
-           v."State", v."PostalCode", v."Country", v."CreatedDate", v."UpdatedDate", v."UniqueContactID"
-    FROM "dbo"."TTS_CustomerContact" v
-    WHERE v."CreatedDate" >= current_date - days OR v."UpdatedDate" >= current_date - days
-    ORDER BY v."CreatedDate";
+    SELECT * FROM "dbo"."TTS_uspGetIntuitiveCustomerContactDetails"(current_date - days);
 $$;
 
 CREATE FUNCTION "dbo"."TTS_uspAddNewCustomer"(corporate_name text, address text, city text, state text, country_code text, country text,
